@@ -9,4 +9,4 @@ gcc -shared -fPIC -o ptyshim.so ptyshim.c -ldl || exit 1
 if [ "$1" = rb ]; then
     cd "$2" && exec socat PTY,link=/tmp/ttyE22,raw,echo=0 EXEC:"rb -y",pty,raw,echo=0
 fi
-exec socat PTY,link=/tmp/ttyE22,raw,echo=0 EXEC:"python3 -u module.py $*"
+exec socat PTY,link=/tmp/ttyE22,raw,echo=0 EXEC:"python3 -u module.py${*:+ $*}"
