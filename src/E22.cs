@@ -340,6 +340,12 @@ namespace RF_Setting_E22_
                 Info(BadFile_Text[module.LanguageFlag]);
                 return;
             }
+            ShowFrame(frame, page);
+        }
+
+        // A frame of parameters (with or without CF CF) into Module's fields and the page's controls.
+        void ShowFrame(byte[] frame, int page)
+        {
             if (page == 1) module.CovertBuffToByteParam_r(frame);
             else module.CovertBuffToByteParam(frame);
             ShowParam(page);
@@ -372,11 +378,7 @@ namespace RF_Setting_E22_
                 if (frame[1 + 2 * page] == 0x80)
                     ProductInfo(frame, page);
                 else
-                {
-                    if (page == 1) module.CovertBuffToByteParam_r(frame);
-                    else module.CovertBuffToByteParam(frame);
-                    ShowParam(page);
-                }
+                    ShowFrame(frame, page);
             }
         }
 
@@ -384,12 +386,14 @@ namespace RF_Setting_E22_
         void ProductInfo(byte[] frame, int page)
         {
             int o = 3 + 2 * page;
-            Set("Name", page, (ushort)(frame[o] << 8 | frame[o + 1]));
+            ushort name = (ushort)(frame[o] << 8 | frame[o + 1]);
+            string version = frame[o + 2].ToString();
+            Set("Name", page, name);
             string[] fields = { "Version", "myFrequency", "myPower", "defAirRate", "defChannel" };
             for (int k = 0; k < fields.Length; k++) Set(fields[k], page, frame[o + 2 + k]);
-            Set("SoftVersion", page, frame[o + 2].ToString());
-            deviceModelsType = module.GetModelsType((ushort)Get("Name", page), frame[o + 3], frame[o + 4]);
-            Model_label.Text = deviceModelsType + "  V" + Get("SoftVersion", page);
+            Set("SoftVersion", page, version);
+            deviceModelsType = module.GetModelsType(name, frame[o + 3], frame[o + 4]);
+            Model_label.Text = deviceModelsType + "  V" + version;
         }
 
         void Open_file_button_Click(object sender, EventArgs e)
