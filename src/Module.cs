@@ -109,7 +109,8 @@ namespace RF_Setting_E22_
                                                         "E22-400T37S",
                                                         "E22P-400T30S",
                                                         "E290-400T22S",
-                                                        "E290-900T20S"};
+                                                        "E290-900T20S",
+                                                        "E310-230T23S"};
 
         /// <summary>
         /// GetModelsType compares these texts literally, so renaming one stops its model from
@@ -288,7 +289,7 @@ namespace RF_Setting_E22_
                 }
                 else if (Frequency_enum[num - 1] == "230MHz")
                 {
-                    return ModulesType_enum[10];
+                    return ModulesType_enum[17];
                 }
             }
             if (name == 0x1D)           //E29系列
@@ -340,20 +341,21 @@ namespace RF_Setting_E22_
             string yy;
             if (E22.deviceModelsType == "") return "";
 
-            // Reads characters 4-6 of the type string, e.g. "400" for ModulesType_enum[0]. The
-            // type must be at least 7 characters long or Substring throws. Types whose characters
-            // 4-6 match none of the cases get the 0 -- 83 hint.
-            if ("400" == E22.deviceModelsType.Substring(4, 3))  //type is 400MHz
+            // Reads the 3 characters after the first '-' of the type string, e.g. "400" for
+            // ModulesType_enum[0] and "230" for "E310-230T23S". Types whose band there matches
+            // none of the cases get the 0 -- 83 hint.
+            int band = E22.deviceModelsType.IndexOf('-') + 1;
+            if ("400" == E22.deviceModelsType.Substring(band, 3))  //type is 400MHz
             {
                 xx = "Decimal Format, 0 -- 83";
                 yy = "十进制, 0 -- 83";
             }
-            else if (E22.deviceModelsType.Substring(4, 3) == "230")  //type is 230MHz
+            else if (E22.deviceModelsType.Substring(band, 3) == "230")  //type is 230MHz
             {
                 xx = "Decimal Format, 0 -- 64";
                 yy = "十进制, 0 -- 64";
             }
-            else if (E22.deviceModelsType.Substring(4, 3) == "900")   //type is 900MHz
+            else if (E22.deviceModelsType.Substring(band, 3) == "900")   //type is 900MHz
             {
                 xx = "Decimal Format, 0 -- 80";
                 yy = "十进制, 0 -- 80";

@@ -42,6 +42,7 @@ namespace RF_Setting_E22_.Tests
             Assert.Equal("900-900T30S", m.GetModelsType(0x22, 11, 30));
             Assert.Equal("E90-DTU(230SL37)", m.GetModelsType(0x90, 2, 37));
             Assert.Equal("E310-400T23S", m.GetModelsType(0x31, 10, 23));
+            Assert.Equal("E310-230T23S", m.GetModelsType(0x31, 2, 23));
             Assert.Equal("E29-400T22S", m.GetModelsType(0x1D, 4, 22));
             Assert.Equal("E22P-400T30S", m.GetModelsType(0x16, 4, 30));
             Assert.Equal("E290-900T20S", m.GetModelsType(0x122, 11, 20));
@@ -62,6 +63,8 @@ namespace RF_Setting_E22_.Tests
                 Assert.Equal("Decimal Format, 0 -- 64", m.EnumStrGet(Module.TextBoxEnum.ChannelSet_Order, 0));
                 Assert.Equal("十进制，0 -- 255", m.EnumStrGet(Module.TextBoxEnum.NETIDSet_Order, 1));
                 Assert.Equal("Decimal Format，0 -- 65535", m.EnumStrGet(Module.TextBoxEnum.KeysSet_Order, 0));
+                E22.deviceModelsType = "E310-230T23S";
+                Assert.Equal("Decimal Format, 0 -- 64", m.EnumStrGet(Module.TextBoxEnum.ChannelSet_Order, 0));
                 E22.deviceModelsType = "900-900T22S";
                 Assert.Equal("十进制, 0 -- 80", m.EnumStrGet(Module.TextBoxEnum.ChannelSet_Order, 1));
                 E22.deviceModelsType = "E90-DTU(400SL37)";
