@@ -241,7 +241,7 @@ namespace RF_Setting_E22_
 
         string FrameText(int page)
         {
-            return page == 1 ? module.ParamToSring_r() : module.ParamToSring();
+            return page == 1 ? module.ParamToString_r() : module.ParamToString();
         }
 
         bool Send(byte[] frame)
@@ -287,8 +287,8 @@ namespace RF_Setting_E22_
             int page = Page();
             if (!ReadParam(page)) return;
             byte[] frame = new byte[page == 1 ? 14 : 12];
-            if (page == 1) module.CovertByteParamToBuff_r(ref frame);
-            else module.CovertByteParamToBuff(ref frame);
+            if (page == 1) module.ConvertByteParamToBuff_r(ref frame);
+            else module.ConvertByteParamToBuff(ref frame);
             if (Send(frame)) Info(FrameText(page));
         }
 
@@ -346,8 +346,8 @@ namespace RF_Setting_E22_
         // A frame of parameters (with or without CF CF) into Module's fields and the page's controls.
         void ShowFrame(byte[] frame, int page)
         {
-            if (page == 1) module.CovertBuffToByteParam_r(frame);
-            else module.CovertBuffToByteParam(frame);
+            if (page == 1) module.ConvertBuffToByteParam_r(frame);
+            else module.ConvertBuffToByteParam(frame);
             ShowParam(page);
         }
 

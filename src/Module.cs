@@ -373,7 +373,7 @@ namespace RF_Setting_E22_
         }
 
         //转换byte型数据成结构体类型数据
-        public void CovertBuffToByteParam(byte[] buff)
+        public void ConvertBuffToByteParam(byte[] buff)
         {
             //本模块
             AddrH = buff[3];
@@ -405,7 +405,7 @@ namespace RF_Setting_E22_
             KeysL = buff[11];
         }
         //转换byte型数据成结构体类型数据
-        public void CovertBuffToByteParam_r(byte[] buff)
+        public void ConvertBuffToByteParam_r(byte[] buff)
         {
             // The layout matches the local frame shifted by two bytes for the prefix, so buff must
             // hold at least 14 bytes.
@@ -430,7 +430,7 @@ namespace RF_Setting_E22_
             KeysL_r = buff[13];
         }
         //转换结构体数据成byte型
-        public void CovertByteParamToBuff(ref byte[] buff)
+        public void ConvertByteParamToBuff(ref byte[] buff)
         {
             // The header's length byte 9 counts the parameter bytes at indexes 3-11, so buff must
             // hold at least 12 bytes.
@@ -453,7 +453,7 @@ namespace RF_Setting_E22_
             buff[11] = KeysL;
         }
         //转换结构体类型数据成byte型
-        public void CovertByteParamToBuff_r(ref byte[] buff)
+        public void ConvertByteParamToBuff_r(ref byte[] buff)
         {
             // Two prefix bytes sit ahead of the local-frame header, so every later index is two
             // higher and buff needs 14 bytes.
@@ -478,11 +478,11 @@ namespace RF_Setting_E22_
         /// Produces a hex dump of the 12-byte local frame, such as " 0xc0 0x00 0x09 ...", with a
         /// leading space and lowercase digits.
         /// </summary>
-        public string ParamToSring()
+        public string ParamToString()
         {
             string str = "";
             byte[] pp = new byte[12];
-            CovertByteParamToBuff(ref pp);
+            ConvertByteParamToBuff(ref pp);
             for (byte i = 0; i < pp.Length; i++)
             {
                 // Convert.ToString in base 16 drops the leading zero, so padding turns 9 into
@@ -494,11 +494,11 @@ namespace RF_Setting_E22_
         /// <summary>
         /// Produces the same dump for the 14-byte remote frame, which starts " 0xcf 0xcf 0xc0".
         /// </summary>
-        public string ParamToSring_r()
+        public string ParamToString_r()
         {
             string str = "";
             byte[] pp = new byte[14];
-            CovertByteParamToBuff_r(ref pp);
+            ConvertByteParamToBuff_r(ref pp);
             for (byte i = 0; i < pp.Length; i++)
             {
                 str = str + " 0x" + Convert.ToString(pp[i], 16).PadLeft(2, '0');

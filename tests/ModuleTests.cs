@@ -14,22 +14,22 @@ namespace RF_Setting_E22_.Tests
         {
             Module m = new Module { AddrH = 1, AddrL = 2, NETID = 3, UartRate = 3, AirRate = 2, PacketLen = 1, Power_mode = 1, ChannelRSSI = 1, Power = 3, Channel = 23, RSSI = 1, TranslateMode = 1, LBT = 1, WorEnable = 1, WOR = 5, KeysH = 4, KeysL = 5 };
             byte[] local = new byte[12];
-            m.CovertByteParamToBuff(ref local);
+            m.ConvertByteParamToBuff(ref local);
             Assert.Equal(new byte[] { 0xC0, 0, 9, 1, 2, 3, 0x62, 0x73, 23, 0xDD, 4, 5 }, local);
-            Assert.Equal(" 0xc0 0x00 0x09 0x01 0x02 0x03 0x62 0x73 0x17 0xdd 0x04 0x05", m.ParamToSring());
+            Assert.Equal(" 0xc0 0x00 0x09 0x01 0x02 0x03 0x62 0x73 0x17 0xdd 0x04 0x05", m.ParamToString());
 
             Module r = new Module();
-            r.CovertBuffToByteParam_r(new byte[] { 0xCF, 0xCF, 0xC1, 0, 9, 1, 2, 3, 0x62, 0x73, 23, 0xDD, 4, 5 });
+            r.ConvertBuffToByteParam_r(new byte[] { 0xCF, 0xCF, 0xC1, 0, 9, 1, 2, 3, 0x62, 0x73, 23, 0xDD, 4, 5 });
             Assert.Equal(new byte[] { 1, 2, 3, 3, 0, 2, 1, 1, 1, 3, 23, 1, 1, 0, 1, 1, 5, 4, 5 },
                 new[] { r.AddrH_r, r.AddrL_r, r.NETID_r, r.UartRate_r, r.UartParity_r, r.AirRate_r, r.PacketLen_r, r.Power_mode_r, r.ChannelRSSI_r, r.Power_r, r.Channel_r, r.RSSI_r, r.TranslateMode_r, r.RelayEnable_r, r.LBT_r, r.WorEnable_r, r.WOR_r, r.KeysH_r, r.KeysL_r });
             byte[] remote = new byte[14];
-            r.CovertByteParamToBuff_r(ref remote);
+            r.ConvertByteParamToBuff_r(ref remote);
             Assert.Equal(new byte[] { 0xCF, 0xCF, 0xC0, 0, 9, 1, 2, 3, 0x62, 0x73, 23, 0xDD, 4, 5 }, remote);
-            Assert.StartsWith(" 0xcf 0xcf 0xc0 0x00 0x09 0x01", r.ParamToSring_r());
+            Assert.StartsWith(" 0xcf 0xcf 0xc0 0x00 0x09 0x01", r.ParamToString_r());
 
             Module back = new Module();
-            back.CovertBuffToByteParam(local);
-            Assert.Equal(m.ParamToSring(), back.ParamToSring());
+            back.ConvertBuffToByteParam(local);
+            Assert.Equal(m.ParamToString(), back.ParamToString());
         }
 
         [Fact]
