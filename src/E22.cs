@@ -58,23 +58,23 @@ namespace RF_Setting_E22_
         {
             Module m = module;
             rows = new Row[] {
-                TextRow(m.Addr_lable, "Addr", Module.TextBoxEnum.AddrSet_Order),
-                TextRow(m.NETID_lable, "NETID", Module.TextBoxEnum.NETIDSet_Order),
-                TextRow(m.Channel_lable, "Channel", Module.TextBoxEnum.ChannelSet_Order),
+                TextRow(m.Addr_label, "Addr", Module.TextBoxEnum.AddrSet_Order),
+                TextRow(m.NETID_label, "NETID", Module.TextBoxEnum.NETIDSet_Order),
+                TextRow(m.Channel_label, "Channel", Module.TextBoxEnum.ChannelSet_Order),
                 TextRow(m.Keys_label, "Keys", Module.TextBoxEnum.KeysSet_Order),
-                ListRow(m.RssiEnable_lable, "RSSI", m.RSSI_enum_EN, m.RSSI_enum_CH),
-                ListRow(m.ChannelRssi_lable, "ChannelRSSI", m.ChanbelRSSI_enum_EN, m.ChanbelRSSI_enum_CH),
-                ListRow(m.Power_mode_lable, "Power_mode", m.Power_mode_enum_EN, m.Power_mode_enum_CH),
-                ListRow(m.LbtEnable_lable, "LBT", m.LBT_enum_EN, m.LBT_enum_CH),
+                ListRow(m.RssiEnable_label, "RSSI", m.RSSI_enum_EN, m.RSSI_enum_CH),
+                ListRow(m.ChannelRssi_label, "ChannelRSSI", m.ChannelRSSI_enum_EN, m.ChannelRSSI_enum_CH),
+                ListRow(m.Power_mode_label, "Power_mode", m.Power_mode_enum_EN, m.Power_mode_enum_CH),
+                ListRow(m.LbtEnable_label, "LBT", m.LBT_enum_EN, m.LBT_enum_CH),
                 ListRow(m.WorCycle_label, "WOR", m.WOR_enum, m.WOR_enum),
-                ListRow(m.RelayEnable_lable, "RelayEnable", m.RelayEnable_enum_EN, m.RelayEnable_enum_CH),
-                ListRow(m.TranslateMode_lable, "TranslateMode", m.TranslateMode_enum_EN, m.TranslateMode_enum_CH),
-                ListRow(m.UartRate_lable, "UartRate", m.UartRate_enum, m.UartRate_enum),
-                ListRow(m.AirRate_lable, "AirRate", m.AirRate_enum, m.AirRate_enum),
+                ListRow(m.RelayEnable_label, "RelayEnable", m.RelayEnable_enum_EN, m.RelayEnable_enum_CH),
+                ListRow(m.TranslateMode_label, "TranslateMode", m.TranslateMode_enum_EN, m.TranslateMode_enum_CH),
+                ListRow(m.UartRate_label, "UartRate", m.UartRate_enum, m.UartRate_enum),
+                ListRow(m.AirRate_label, "AirRate", m.AirRate_enum, m.AirRate_enum),
                 ListRow(m.WorEnable_label, "WorEnable", m.WorEnable_enum_EN, m.WorEnable_enum_CH),
-                ListRow(m.PacketLen_lable, "PacketLen", m.PacketLen_enum, m.PacketLen_enum),
-                ListRow(m.Power_lable, "Power", m.Power_enum, m.Power_enum),
-                ListRow(m.UartParity_lable, "UartParity", m.UartParity_enum, m.UartParity_enum) };
+                ListRow(m.PacketLen_label, "PacketLen", m.PacketLen_enum, m.PacketLen_enum),
+                ListRow(m.Power_label, "Power", m.Power_enum, m.Power_enum),
+                ListRow(m.UartParity_label, "UartParity", m.UartParity_enum, m.UartParity_enum) };
 
             Text = "RF_Setting_E22";
             ClientSize = new Size(770, 520);
@@ -120,8 +120,8 @@ namespace RF_Setting_E22_
             };
             Model_label = Add(this, new Label(), null, 10, 385, 600);
             Info_label = Add(this, new Label(), null, 10, 410, 750);
-            Add(this, new Label(), m.Company_Lable, 10, 465, 600);
-            Add(this, new Label(), m.Link_Lable, 10, 490, 600);
+            Add(this, new Label(), m.Company_Label, 10, 465, 600);
+            Add(this, new Label(), m.Link_Label, 10, 490, 600);
 
             Language_comboBox.SelectedIndexChanged += (s, e) =>
             {

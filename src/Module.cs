@@ -71,7 +71,7 @@ namespace RF_Setting_E22_
         /// </summary>
         public string[] LBT_enum_EN = new string[]{ "Disable", "Enable" };
         public string[] RSSI_enum_EN = new string[] { "Disable", "Enable" };
-        public string[] ChanbelRSSI_enum_EN = new string[] { "Disable","Enable" };
+        public string[] ChannelRSSI_enum_EN = new string[] { "Disable","Enable" };
         public string[] Power_mode_enum_EN = new string[] { "DCDC", "LDO" };
         public string[] RelayEnable_enum_EN = new string[] { "Disable", "Enable" };
         public string[] TranslateMode_enum_EN = new string[] { "Normal", "Fixed" };
@@ -82,7 +82,7 @@ namespace RF_Setting_E22_
         /// </summary>
         public string[] LBT_enum_CH = new string[] { "关闭", "打开" };
         public string[] RSSI_enum_CH = new string[] { "关闭", "打开" };
-        public string[] ChanbelRSSI_enum_CH = new string[] { "关闭", "打开" };
+        public string[] ChannelRSSI_enum_CH = new string[] { "关闭", "打开" };
         public string[] Power_mode_enum_CH = new string[] { "DCDC", "LDO" };
         public string[] RelayEnable_enum_CH = new string[] { "关闭", "打开" };
         public string[] TranslateMode_enum_CH = new string[] { "透传", "定点" };
@@ -147,23 +147,23 @@ namespace RF_Setting_E22_
         /// </summary>
         public string[] LocalTabPage_text = new string[] { "Local Configuration", "本地配置" };
         public string[] RemoteTabPage_text = new string[] { "Remote Configuration", "远程配置" };
-        public string[] Addr_lable = new string[] { "Addres", "模块地址" };
-        public string[] NETID_lable = new string[] { "NET  ID", "网络  ID" };
-        public string[] Channel_lable = new string[] { "Channel", "频率信道" };
+        public string[] Addr_label = new string[] { "Addres", "模块地址" };
+        public string[] NETID_label = new string[] { "NET  ID", "网络  ID" };
+        public string[] Channel_label = new string[] { "Channel", "频率信道" };
         public string[] Keys_label = new string[] { "Key", "密     钥" };
-        public string[] RssiEnable_lable = new string[] { "Packet RSSI", "数据RSSI" };
-        public string[] ChannelRssi_lable = new string[] { "Channel RSSI", "信道RSSI" };
-        public string[] Power_mode_lable = new string[] { "Power mode", "电源模式" };
-        public string[] LbtEnable_lable = new string[] { "LBT", "LBT 使能" };
+        public string[] RssiEnable_label = new string[] { "Packet RSSI", "数据RSSI" };
+        public string[] ChannelRssi_label = new string[] { "Channel RSSI", "信道RSSI" };
+        public string[] Power_mode_label = new string[] { "Power mode", "电源模式" };
+        public string[] LbtEnable_label = new string[] { "LBT", "LBT 使能" };
         public string[] WorCycle_label = new string[] { "Wor Cycle", "WOR周期" };
-        public string[] RelayEnable_lable = new string[] { "Relay", "中继使能" };
-        public string[] TranslateMode_lable = new string[] { "Tran Mode", "传输方式" };
-        public string[] UartRate_lable = new string[] { "Baud Rate", "波 特 率" };
-        public string[] AirRate_lable = new string[] { "Air Rate", "空中速率" };
+        public string[] RelayEnable_label = new string[] { "Relay", "中继使能" };
+        public string[] TranslateMode_label = new string[] { "Tran Mode", "传输方式" };
+        public string[] UartRate_label = new string[] { "Baud Rate", "波 特 率" };
+        public string[] AirRate_label = new string[] { "Air Rate", "空中速率" };
         public string[] WorEnable_label = new string[] { "WOR Role", "WOR角色" };
-        public string[] PacketLen_lable = new string[] { "Packet Size", "分包包长" };
-        public string[] Power_lable = new string[] { "Power", "模块功率" };
-        public string[] UartParity_lable = new string[] { "Parity", "奇偶校验" };
+        public string[] PacketLen_label = new string[] { "Packet Size", "分包包长" };
+        public string[] Power_label = new string[] { "Power", "模块功率" };
+        public string[] UartParity_label = new string[] { "Parity", "奇偶校验" };
         public string[] UpDownload = new string[] { "Download mode", "固件升级" };
         public string[] Read_button_Text = new string[] { "Get Param", "读取参数" };
         public string[] SerialCtr_button_OpenText = new string[] { "Open Port", "打开串口" };
@@ -177,8 +177,8 @@ namespace RF_Setting_E22_
         public string[] TxtSet_Text = new string[] { "FileSet", "文件配置" };
         public string[] selectfile_Text = new string[] { "Select File", "加载配置文件" };
 
-        public string[] Company_Lable = new string[] { "Copyright@ Northwind Radio Co.Ltd", "本软件所属权归北风无线有限公司所有" };
-        public string[] Link_Lable = new string[] { "Website：www.northwind-radio.example", "官方网站：www.northwind-radio.example" };
+        public string[] Company_Label = new string[] { "Copyright@ Northwind Radio Co.Ltd", "本软件所属权归北风无线有限公司所有" };
+        public string[] Link_Label = new string[] { "Website：www.northwind-radio.example", "官方网站：www.northwind-radio.example" };
         /// <summary>
         /// Starts in Chinese and serves as the second index into the text arrays.
         /// </summary>
