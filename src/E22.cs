@@ -385,14 +385,14 @@ namespace RF_Setting_E22_
         // After the header: NameH NameL Version Frequency Power defAirRate defChannel.
         void ProductInfo(byte[] frame, int page)
         {
-            int o = 3 + 2 * page;
-            ushort name = (ushort)(frame[o] << 8 | frame[o + 1]);
-            string version = frame[o + 2].ToString();
+            int offset = 3 + 2 * page;
+            ushort name = (ushort)(frame[offset] << 8 | frame[offset + 1]);
+            string version = frame[offset + 2].ToString();
             Set("Name", page, name);
             string[] fields = { "Version", "myFrequency", "myPower", "defAirRate", "defChannel" };
-            for (int k = 0; k < fields.Length; k++) Set(fields[k], page, frame[o + 2 + k]);
+            for (int k = 0; k < fields.Length; k++) Set(fields[k], page, frame[offset + 2 + k]);
             Set("SoftVersion", page, version);
-            deviceModelsType = module.GetModelsType(name, frame[o + 3], frame[o + 4]);
+            deviceModelsType = module.GetModelsType(name, frame[offset + 3], frame[offset + 4]);
             Model_label.Text = deviceModelsType + "  V" + version;
         }
 

@@ -335,10 +335,8 @@ namespace RF_Setting_E22_
         /// </summary>
         public string EnumStrGet(TextBoxEnum value, byte lan)
         {
-            byte valueState = (byte)value;
-            byte Lan = lan;
-            string xx;
-            string yy;
+            string channel_EN;
+            string channel_CH;
             if (E22.deviceModelsType == "") return "";
 
             // Reads the 3 characters after the first '-' of the type string, e.g. "400" for
@@ -347,29 +345,29 @@ namespace RF_Setting_E22_
             int band = E22.deviceModelsType.IndexOf('-') + 1;
             if ("400" == E22.deviceModelsType.Substring(band, 3))  //type is 400MHz
             {
-                xx = "Decimal Format, 0 -- 83";
-                yy = "十进制, 0 -- 83";
+                channel_EN = "Decimal Format, 0 -- 83";
+                channel_CH = "十进制, 0 -- 83";
             }
             else if (E22.deviceModelsType.Substring(band, 3) == "230")  //type is 230MHz
             {
-                xx = "Decimal Format, 0 -- 64";
-                yy = "十进制, 0 -- 64";
+                channel_EN = "Decimal Format, 0 -- 64";
+                channel_CH = "十进制, 0 -- 64";
             }
             else if (E22.deviceModelsType.Substring(band, 3) == "900")   //type is 900MHz
             {
-                xx = "Decimal Format, 0 -- 80";
-                yy = "十进制, 0 -- 80";
+                channel_EN = "Decimal Format, 0 -- 80";
+                channel_CH = "十进制, 0 -- 80";
             }
             else
             {
-                xx = "Decimal Format, 0 -- 83";
-                yy = "十进制, 0 -- 83";
+                channel_EN = "Decimal Format, 0 -- 83";
+                channel_CH = "十进制, 0 -- 83";
             }
 
             // Only the channel row depends on frequency; the other rows give the fixed ranges of
             // one-byte or two-byte fields.
-            string[,] str= new string[4, 2] { { "Decimal Format，0 -- 65535", "十进制，0 -- 65535" }, { xx, yy }, { "Decimal Format，0 -- 255", "十进制，0 -- 255" }, { "Decimal Format，0 -- 65535", "十进制，0 -- 65535" } };
-            return (str[valueState, Lan]);
+            string[,] str= new string[4, 2] { { "Decimal Format，0 -- 65535", "十进制，0 -- 65535" }, { channel_EN, channel_CH }, { "Decimal Format，0 -- 255", "十进制，0 -- 255" }, { "Decimal Format，0 -- 65535", "十进制，0 -- 65535" } };
+            return (str[(int)value, lan]);
         }
 
         //转换byte型数据成结构体类型数据
@@ -481,13 +479,13 @@ namespace RF_Setting_E22_
         public string ParamToString()
         {
             string str = "";
-            byte[] pp = new byte[12];
-            ConvertByteParamToBuff(ref pp);
-            for (byte i = 0; i < pp.Length; i++)
+            byte[] frame = new byte[12];
+            ConvertByteParamToBuff(ref frame);
+            for (byte i = 0; i < frame.Length; i++)
             {
                 // Convert.ToString in base 16 drops the leading zero, so padding turns 9 into
                 // "09".
-                str = str + " 0x" + Convert.ToString(pp[i], 16).PadLeft(2, '0');
+                str = str + " 0x" + Convert.ToString(frame[i], 16).PadLeft(2, '0');
             }
             return str;
         }
@@ -497,11 +495,11 @@ namespace RF_Setting_E22_
         public string ParamToString_r()
         {
             string str = "";
-            byte[] pp = new byte[14];
-            ConvertByteParamToBuff_r(ref pp);
-            for (byte i = 0; i < pp.Length; i++)
+            byte[] frame = new byte[14];
+            ConvertByteParamToBuff_r(ref frame);
+            for (byte i = 0; i < frame.Length; i++)
             {
-                str = str + " 0x" + Convert.ToString(pp[i], 16).PadLeft(2, '0');
+                str = str + " 0x" + Convert.ToString(frame[i], 16).PadLeft(2, '0');
             }
             return str;
         }
